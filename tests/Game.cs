@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 
 // Starts each test from a fresh save, as a first run of the example does, and drives it with the
 // example's own commands.
@@ -8,7 +9,7 @@ static class Game
 {
     static bool registered;
 
-    public static void Fresh(string scene = null)
+    public static void Fresh(string scene = "menu")
     {
         if (!registered) { Scenes.Register(); registered = true; }
         PlayerPrefs.DeleteAll();
@@ -18,7 +19,8 @@ static class Game
         StaticManager.numEmergency = 1;
         WeaponManager.currentIndexWeapon = 0;
         Engine.log.Clear();
-        Engine.LoadScene(scene ?? "menu");
+        Engine.LoadScene(scene);
+        Engine.Step();
     }
 
     // Runs commands and returns what they printed.
@@ -29,8 +31,16 @@ static class Game
         return output.ToString();
     }
 
-    public static string Text(string name) =>
-        Engine.SceneObjects().Where(g => g.name == name).Select(g => g.GetComponent<UnityEngine.UI.Text>()).First(t => t != null).text;
+    // A scene object by its path from an active root, active or not.
+    public static GameObject Get(string path)
+    {
+        string[] names = path.Split('/');
+        Transform t = GameObject.Find(names[0]).transform;
+        foreach (string name in names.Skip(1)) t = t.Find(name);
+        return t.gameObject;
+    }
 
-    public static bool Active(string name) => GameObject.Find(name) != null;
+    public static string Text(string path) => Get(path).GetComponent<Text>().text;
+    public static bool Shown(string path) => Get(path).activeInHierarchy;
+    public static bool Logged(string line) => Engine.log.Contains(line);
 }
