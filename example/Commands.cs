@@ -93,7 +93,8 @@ public static class Commands
             output.WriteLine("  text " + Path(text.transform) + ": " + text.text.Replace("\n", " | "));
         foreach (string drawn in GUI.drawn) output.WriteLine("  gui " + drawn);
         GameObject player = GameObject.FindWithTag("Player");
-        if (player != null) output.WriteLine("  player " + player.transform.position + " weapon " + WeaponManager.currentIndexWeapon);
+        if (player != null) output.WriteLine("  player " + player.transform.position + " weapon " + WeaponManager.currentIndexWeapon
+            + " fov " + GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>().fieldOfView);
         foreach (GameObject enemy in GameObject.FindGameObjectsWithTag("Enemy"))
             output.WriteLine("  enemy " + enemy.name + " " + enemy.transform.position + " hp " + enemy.GetComponent<CharacterDamage>().hitPoints);
         output.WriteLine("  static coins " + StaticManager.coins + ", HP " + StaticManager.HP + ", map " + StaticManager.currentMapIndex

@@ -308,7 +308,7 @@ namespace UnityEngine
                 bool engine = t.Namespace != null && t.Namespace.StartsWith("UnityEngine");
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.Attributes.HasFlag(FieldAttributes.NotSerialized) || f.IsInitOnly || !(engine || f.IsPublic)) continue;
+                    if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly || !(engine || f.IsPublic)) continue;
                     f.SetValue(to, Map(f.GetValue(from), map));
                 }
             }
