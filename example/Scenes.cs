@@ -128,7 +128,7 @@ public static class Scenes
         var menu = Node("MenuTag", null);
         menu.tag = "MenuTag";
         Label("RCCoins", Ui("PanelWin", menu.transform, false).transform);
-        Ui("PanelGameOver", menu.transform, false);
+        Label("Text", Ui("PanelGameOver", menu.transform, false).transform, "Game over");
 
         GameObject ground = Node("Terrain", null, typeof(BoxCollider));
         ground.tag = "Terrain";
@@ -150,7 +150,10 @@ public static class Scenes
         GameObject camera = Node("MainCamera", player.transform, typeof(Camera));
         camera.tag = "MainCamera";
         camera.transform.localPosition = new Vector3(0, 0.8f, 0);
-        camera.AddComponent<CNMouseLook>().RotateJoystick = controls["LookJoystick"];
+        var look = camera.AddComponent<CNMouseLook>();
+        look.RotateJoystick = controls["LookJoystick"];
+        look.minimumX = -360;
+        look.maximumX = 360;
         GameObject weapons = Node("Weapons", camera.transform);
         Clips(weapons, "Walk", "IdleBreath");
 
@@ -203,7 +206,7 @@ public static class Scenes
         spawner.objectGen4 = Enemy("AxeZombie", 200, typeof(AIZombieInteligent), 3.5f, 120);
         spawner.objectGen5 = Enemy("Robot", 300, typeof(AITeroist), 3f, 30);
         spawner.objectGen6 = Enemy("GunmanM1", 120, typeof(AITeroist), 4f, 20);
-        spawner.objectGen7 = Enemy("GunmanM2", 150, typeof(AITeroist), 4f, 25);
+        spawner.objectGen7 = Enemy("GunmanM2", 150, typeof(AITeroist), 4f, 40);
 
         script = controller;
     }
@@ -338,7 +341,10 @@ public static class Scenes
         if (ai == typeof(AIMonster))
         {
             Clips(enemy, "idle", "attack", "run");
-            enemy.AddComponent<AIMonster>().layerMask = -1;
+            var beast = enemy.AddComponent<AIMonster>();
+            beast.layerMask = -1;
+            beast.dontComeCloserRange = 1.5f;
+            beast.shootRange = 2.4f;
         }
         else if (ai == typeof(AIZombieInteligent))
         {
@@ -348,6 +354,8 @@ public static class Scenes
             zombie.anim = model;
             zombie.speed = speed;
             zombie.damage = damage;
+            zombie.dontComeCloserRange = 1.5f;
+            zombie.shootRange = 2.4f;
         }
         else
         {
@@ -357,8 +365,10 @@ public static class Scenes
             gunman.anim = model;
             gunman.speed = speed;
             gunman.fireSound = Clip("shot");
-            GameObject gun = Node("Gun", model.transform);
+            var gun = Node("Gun", model.transform).AddComponent<EnemyGun>();
             gun.transform.localPosition = new Vector3(0.2f, 0.4f, 0.3f);
+            gun.damage = damage;
+            gun.layerMask = -1;
         }
         return Engine.MakePrefab(enemy);
     }

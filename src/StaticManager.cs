@@ -50,7 +50,7 @@ public class StaticManager
         score = 0;
         // The second argument is the value used when no preference has been saved yet.
         coins = PlayerPrefs.GetInt("coins", 10000);
-        levelPass = PlayerPrefs.GetInt("levelPass",1);
+        levelPass = PlayerPrefs.GetInt("levelPass" + currentMapIndex, 1);
         HP = PlayerPrefs.GetInt("HP", 800);
         numBullet = PlayerPrefs.GetInt("numBullet",200);
         numShotGun = PlayerPrefs.GetInt("numShotGun", 10);

@@ -54,10 +54,11 @@ public class PlayTests
         Transform player = GameObject.FindWithTag("Player").transform;
         Game.Do("stick MoveJoystick 0 1", "run 1", "stick MoveJoystick 0 0");
         Assert.InRange(player.position.z, 7.5f, 8.5f);
-        Game.Do("stick LookJoystick 1 0", "run 0.2", "stick LookJoystick 0 0");
-        Assert.Equal(60f, GameObject.FindWithTag("MainCamera").transform.eulerAngles.y, 1);
+        Game.Do("stick LookJoystick 1 0", "run 0.06", "stick LookJoystick 0 0");
+        Assert.Equal(90f, GameObject.FindWithTag("MainCamera").transform.eulerAngles.y, 1);
         Game.Do("stick MoveJoystick 0 1", "run 1", "stick MoveJoystick 0 0");
-        Assert.InRange(player.position.x, 6.5f, 7.5f);
+        Assert.InRange(player.position.x, 7.5f, 8.5f);
+        Assert.InRange(player.position.z, 7.5f, 8.5f);
         Game.Do("press JumpButton", "run 0.02", "release JumpButton", "run 0.1");
         Assert.True(player.position.y > 1.1f);
         Game.Do("run 2");
