@@ -108,25 +108,24 @@ public class PlayTests
         Assert.Equal("12 | 15", Game.Text("CanvasB/Bullet/Text"));
     }
 
-    [Fact]
-    public void BulletsModeReloadTakesOnlyTheMissingRounds()
+    // The shotgun, in Bullets mode with 8 a load: the HUD after one shot, then after a reload.
+    static string[] ShotgunShotAndReload(int bullets)
     {
         Game.Fresh();
         PlayerPrefs.SetInt("ShotGun", 1);
-        PlayerPrefs.SetInt("numBullet", 203);
+        PlayerPrefs.SetInt("numBullet", bullets);
         Play(4);
         Game.Do("press FireButton", "run 0.1", "release FireButton", "run 0.1");
-        Assert.Equal("2 | 25", Game.Text("CanvasB/Bullet/Text"));
+        string shot = Game.Text("CanvasB/Bullet/Text");
         Game.Do("press ReloadButton", "run 0.04", "release ReloadButton", "run 3.1");
-        Assert.Equal("8 | 19", Game.Text("CanvasB/Bullet/Text"));
+        return new[] { shot, Game.Text("CanvasB/Bullet/Text") };
+    }
 
-        Game.Fresh();
-        PlayerPrefs.SetInt("ShotGun", 1);
-        PlayerPrefs.SetInt("numBullet", 13);
-        Play(4);
-        Game.Do("press FireButton", "run 0.1", "release FireButton", "run 0.1");
-        Game.Do("press ReloadButton", "run 0.04", "release ReloadButton", "run 3.1");
-        Assert.Equal("5 | 0", Game.Text("CanvasB/Bullet/Text"));
+    [Fact]
+    public void BulletsModeReloadTakesOnlyTheMissingRounds()
+    {
+        Assert.Equal(new[] { "2 | 25", "8 | 19" }, ShotgunShotAndReload(203));
+        Assert.Equal(new[] { "4 | 1", "5 | 0" }, ShotgunShotAndReload(13));
     }
 
     [Fact]

@@ -27,10 +27,9 @@ namespace UnityEngine
         public static void AddScene(string name, Action build) => builders[name] = build;
 
         // Keeps an object out of the scene: never found, never updated, only cloned.
-        public static T MakePrefab<T>(T go) where T : Object
+        public static GameObject MakePrefab(GameObject go)
         {
-            foreach (Transform t in ((go as GameObject) ?? ((Component)(Object)go).gameObject).GetComponentsInChildren<Transform>(true))
-                t.gameObject.inScene = false;
+            foreach (Transform t in go.GetComponentsInChildren<Transform>(true)) t.gameObject.inScene = false;
             return go;
         }
 

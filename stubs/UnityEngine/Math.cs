@@ -8,11 +8,9 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
         public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0, 0);
         public static implicit operator Vector2(Vector4 v) => new Vector2(v.x, v.y);
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector4
@@ -25,7 +23,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
@@ -84,7 +81,6 @@ namespace UnityEngine
         // Unity's order: around z, then x, then y.
         public static Quaternion Euler(float x, float y, float z) =>
             AngleAxis(y, Vector3.up) * AngleAxis(x, new Vector3(1, 0, 0)) * AngleAxis(z, Vector3.forward);
-        public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
         public Vector3 eulerAngles
         {
@@ -107,7 +103,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Mathf.Repeat(ex, 360), Mathf.Repeat(ey, 360), Mathf.Repeat(ez, 360));
             }
-            set { this = Euler(value); }
         }
 
         public static Quaternion FromToRotation(Vector3 from, Vector3 to)
@@ -124,8 +119,7 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x, c.y, c.z, 1 + d));
         }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        public static Quaternion LookRotation(Vector3 forward)
         {
             if (forward.sqrMagnitude < 1e-10f) return identity;
             Quaternion yaw = FromToRotation(Vector3.forward, new Vector3(forward.x, 0, forward.z).sqrMagnitude > 1e-10f ? new Vector3(forward.x, 0, forward.z) : Vector3.forward);
@@ -216,7 +210,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public override string ToString() => $"({x:0.#}, {y:0.#}, {width:0.#}, {height:0.#})";
     }
 
     public struct LayerMask

@@ -6,11 +6,10 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+    public enum WrapMode { Default = 0, Loop = 2 }
 
     public class AnimationState
     {
-        public string name;
         public float length;
         public float speed = 1f;
         public int layer;
@@ -20,24 +19,17 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-        public string clip { get; private set; }
-
         // Stand-in for adding an imported clip: a named placeholder with a length.
-        public void AddClip(string name, float length) => states[name] = new AnimationState { name = name, length = length };
+        public void AddClip(string name, float length) => states[name] = new AnimationState { length = length };
         public AnimationState this[string name] => states.TryGetValue(name, out AnimationState s) ? s : null;
 
-        public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer)
-        {
-            if (!states.ContainsKey(name)) return false;
-            clip = name;
-            return true;
-        }
-        public void CrossFade(string name, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(name, mode);
-        public void Stop() => clip = null;
+        public bool Play(string name, PlayMode mode = PlayMode.StopSameLayer) => states.ContainsKey(name);
+        public void CrossFade(string name, float fadeLength = 0.3f) { }
+        public void Stop() { }
         public void Rewind(string name) { }
 
         internal override void OnCloned() =>
-            states = states.ToDictionary(p => p.Key, p => new AnimationState { name = p.Value.name, length = p.Value.length, speed = p.Value.speed, layer = p.Value.layer, wrapMode = p.Value.wrapMode });
+            states = states.ToDictionary(p => p.Key, p => new AnimationState { length = p.Value.length, speed = p.Value.speed, layer = p.Value.layer, wrapMode = p.Value.wrapMode });
     }
 
     public class AudioClip : Object
@@ -99,7 +91,6 @@ namespace UnityEngine
         // What each OnGUI drew this frame: text or texture name and rectangle after GUI.matrix.
         public static readonly List<string> drawn = new List<string>();
 
-        public static void Label(Rect position, string text) => Label(position, text, null);
         public static void Label(Rect position, string text, GUIStyle style) => drawn.Add("label \"" + text + "\" " + Place(position));
         public static void DrawTexture(Rect position, Texture image) => drawn.Add("texture " + (image is null ? "null" : image.name) + " " + Place(position));
 

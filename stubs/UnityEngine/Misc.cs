@@ -15,7 +15,7 @@ namespace UnityEngine
         public static float timeScale = 1f;
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     public static class Input
     {
@@ -109,7 +109,5 @@ namespace UnityEngine
             if (methodName == "runOnUiThread" && args.Length == 1 && args[0] is AndroidJavaRunnable run) run();
             else Engine.Log(className + "." + methodName + "(" + string.Join(", ", args) + ")");
         }
-
-        public override string ToString() => className;
     }
 }

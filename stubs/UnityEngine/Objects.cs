@@ -33,7 +33,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Clone(original, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
@@ -55,8 +54,6 @@ namespace UnityEngine
         [NonSerialized] internal bool inScene = true;
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         public Transform transform { get; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -226,7 +223,7 @@ namespace UnityEngine
             set => localRot = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
         public Vector3 forward => rotation * Vector3.forward;
 
         public Transform parent { get => parentTransform; set => SetParent(value); }
@@ -250,7 +247,7 @@ namespace UnityEngine
         public Transform GetChild(int index) => children[index];
         public int childCount => children.Count;
 
-        public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers);
+        public void Rotate(Vector3 eulers) => localRot = localRot * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
         public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
         public Vector3 TransformDirection(float x, float y, float z) => TransformDirection(new Vector3(x, y, z));
 

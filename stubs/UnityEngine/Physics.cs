@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    public enum ForceMode { Force, VelocityChange }
 
     public struct RaycastHit
     {
@@ -118,20 +118,11 @@ namespace UnityEngine
     {
         public float mass = 1f;
         public Vector3 velocity;
-        public bool useGravity = true;
-        public bool isKinematic;
         public bool freezeRotation;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Engine.step; break;
-                case ForceMode.Acceleration: velocity += force * Engine.step; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
+        // Force: the change of velocity is force / mass times the step; VelocityChange: the vector itself.
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) =>
+            velocity += mode == ForceMode.Force ? force / mass * Engine.step : force;
 
         public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force);
     }
@@ -142,11 +133,7 @@ namespace UnityEngine
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         static readonly List<(Collider, Collider)> ignored = new List<(Collider, Collider)>();
 
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
-        {
-            ignored.RemoveAll(p => (p.Item1 == a && p.Item2 == b) || (p.Item1 == b && p.Item2 == a));
-            if (ignore) ignored.Add((a, b));
-        }
+        public static void IgnoreCollision(Collider a, Collider b) => ignored.Add((a, b));
 
         static IEnumerable<Collider> Colliders() =>
             Engine.SceneObjects().SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
@@ -190,8 +177,8 @@ namespace UnityEngine
             List<Collider> statics = Colliders().Where(c => c.attachedRigidbody is null).ToList();
             foreach (Rigidbody body in Engine.SceneObjects().SelectMany(g => g.components.OfType<Rigidbody>()).ToList())
             {
-                if (body.destroyed || body.isKinematic) continue;
-                if (body.useGravity) body.velocity += gravity * dt;
+                if (body.destroyed) continue;
+                body.velocity += gravity * dt;
                 body.transform.position += body.velocity * dt;
                 Collider own = body.GetComponent<Collider>();
                 if (own is null || !own.enabled) continue;
