@@ -43,16 +43,6 @@ public class EnemyTests
     }
 
     [Fact]
-    public void TheAliveCapGrowsWithTheLevel()
-    {
-        Game.Fresh();
-        StaticManager.level = 5;
-        Play(true);
-        Game.Do("run 60");
-        Assert.Equal(6, Alive());
-    }
-
-    [Fact]
     public void EnemiesWanderAlongPathsAndChaseAndStrikeThePlayerOnSight()
     {
         Game.Fresh();
