@@ -64,7 +64,7 @@ namespace UnityEngine
     // What is saved lasts across runs in a plain text file in the working directory.
     public static class PlayerPrefs
     {
-        public static string file = "PlayerPrefs.txt";
+        const string file = "PlayerPrefs.txt";
         static Dictionary<string, int> values;
 
         static Dictionary<string, int> Values

@@ -29,7 +29,6 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool enabled = true;
-        public Vector3 center;
 
         public Rigidbody attachedRigidbody
         {
@@ -41,7 +40,7 @@ namespace UnityEngine
             }
         }
 
-        internal Vector3 worldCenter => transform.position + transform.rotation * center;
+        internal Vector3 worldCenter => transform.position;
         internal abstract bool Contains(Vector3 p);
         internal abstract bool Ray(Vector3 origin, Vector3 dir, out float t, out Vector3 normal);
     }
@@ -130,7 +129,7 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         static readonly List<(Collider, Collider)> ignored = new List<(Collider, Collider)>();
 
         public static void IgnoreCollision(Collider a, Collider b) => ignored.Add((a, b));
