@@ -6,14 +6,16 @@ public class EnemyTests
 {
     static SpawEnemy spawner;
 
-    // A play scene with the knife drawn; the spawner runs only when asked.
-    static void Play(bool spawning = false)
+    // A play scene with the given weapon drawn (the knife by default); the spawner stopped
+    // before its first frame (a spawn then would be random), the level's quota read as its Start does.
+    static void Play(int weapon = 0)
     {
-        WeaponManager.currentIndexWeapon = 0;
+        WeaponManager.currentIndexWeapon = weapon;
         Engine.LoadScene("scene1");
-        Engine.Step();
         spawner = GameObject.Find("Spawner").GetComponent<SpawEnemy>();
-        spawner.gameObject.SetActive(spawning);
+        spawner.gameObject.SetActive(false);
+        StaticManager.getEnemyBeastInLevel();
+        Engine.Step();
         Game.Do("run 1.1");
     }
 
@@ -31,7 +33,8 @@ public class EnemyTests
     {
         Game.Fresh();
         StaticManager.level = 2;
-        Play(true);
+        Play();
+        spawner.gameObject.SetActive(true);
         Vector3[] waypoints = Game.Get("WaypointPathfinder").transform.Cast<Transform>().Select(t => t.position).ToArray();
         while (Alive() == 0) Engine.Step();
         Vector3 first = GameObject.FindWithTag("Enemy").transform.position;
@@ -97,12 +100,13 @@ public class EnemyTests
     public void AKilledEnemyLeavesABodyThatFadesAndPaysItsReward()
     {
         Game.Fresh();
-        Play();
-        GameObject enemy = Spawn(spawner.objectGen2, new Vector3(0.3f, 1, 2.5f), false);
-        enemy.GetComponent<CharacterDamage>().hitPoints = 300;
-        Game.Do("press FireButton", "run 0.6", "release FireButton");
+        Play(1);
+        Game.Do("stick LookJoystick 1 0", "run 0.12", "stick LookJoystick 0 0", "run 0.4");
+        Spawn(spawner.objectGen2, new Vector3(0, 1, -4));
+        // Three pistol shots of 40 for its 100 hit points; each pushes it back, yet it stays in reach.
+        for (int shot = 0; shot < 3; shot++) Game.Do("press FireButton", "run 0.1", "release FireButton", "run 1.4");
         Assert.Equal(0, Alive());
-        Assert.NotNull(GameObject.Find("NormalZombieDead(Clone)"));
+        Assert.InRange(GameObject.Find("NormalZombieDead(Clone)").transform.position.z, -8, 0);
         Assert.Equal(10100, StaticManager.coins);
         Assert.Equal(4, StaticManager.numEnemy);
         Assert.Equal("+100 coins", Game.Text("CanvasB/TextToast"));

@@ -6,14 +6,14 @@ public class PlayTests
 {
     static GameObject zombie;
 
-    // A play scene without the spawner, the given weapon drawn.
+    // A play scene whose spawner never runs, the given weapon drawn.
     static void Play(int weapon = 0)
     {
         WeaponManager.currentIndexWeapon = weapon;
         Engine.LoadScene("scene1");
-        Engine.Step();
         zombie = GameObject.Find("Spawner").GetComponent<SpawEnemy>().objectGen2;
         GameObject.Find("Spawner").SetActive(false);
+        Engine.Step();
         Game.Do("run 1.6");
     }
 

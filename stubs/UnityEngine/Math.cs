@@ -210,6 +210,7 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+        public override string ToString() => $"({x:0.#}, {y:0.#}, {width:0.#}, {height:0.#})";
     }
 
     public struct LayerMask

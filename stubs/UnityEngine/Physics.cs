@@ -1,6 +1,6 @@
 // Plain stand-in of the Unity engine's physics: capsule (on the Y axis), box (axis-aligned) and
-// sphere colliders, rays, and rigid bodies that fall, move by their velocity and are pushed out
-// of colliders without a body.
+// sphere colliders, rays, and rigid bodies that fall, move by their velocity, are pushed out
+// of colliders without a body and lose their sliding speed to friction on what they rest on.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -130,6 +130,7 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
+        const float friction = 0.6f;
         static readonly List<(Collider, Collider)> ignored = new List<(Collider, Collider)>();
 
         public static void IgnoreCollision(Collider a, Collider b) => ignored.Add((a, b));
@@ -169,8 +170,9 @@ namespace UnityEngine
         }
 
         // Each step a body falls and moves by its velocity; one that touches or sinks into a
-        // collider without a body is pushed out, its speed into it dropped, and both hear
-        // OnCollisionStay.
+        // collider without a body is pushed out, its speed into it dropped, one resting on it from
+        // above loses friction x 9.81 x the step of its horizontal speed, down to zero, and both
+        // hear OnCollisionStay.
         internal static void Simulate(float dt)
         {
             List<Collider> statics = Colliders().Where(c => c.attachedRigidbody is null).ToList();
@@ -188,6 +190,9 @@ namespace UnityEngine
                     if (depth > 0) body.transform.position += normal * depth;
                     float into = Vector3.Dot(body.velocity, normal);
                     if (into < 0) body.velocity -= normal * into;
+                    Vector3 slide = new Vector3(body.velocity.x, 0, body.velocity.z);
+                    if (normal.y > 0.5f && slide.magnitude > 0)
+                        body.velocity -= slide * Math.Min(1, friction * -gravity.y * dt / slide.magnitude);
                     Engine.Send(new[] { body.gameObject }, "OnCollisionStay", new Collision { collider = other }, SendMessageOptions.DontRequireReceiver);
                     Engine.Send(new[] { other.gameObject }, "OnCollisionStay", new Collision { collider = own }, SendMessageOptions.DontRequireReceiver);
                 }
