@@ -6,18 +6,7 @@ public class EnemyTests
 {
     static SpawEnemy spawner;
 
-    // A play scene with the given weapon drawn (the knife by default); the spawner stopped
-    // before its first frame (a spawn then would be random), the level's quota read as its Start does.
-    static void Play(int weapon = 0)
-    {
-        WeaponManager.currentIndexWeapon = weapon;
-        Engine.LoadScene("scene1");
-        spawner = GameObject.Find("Spawner").GetComponent<SpawEnemy>();
-        spawner.gameObject.SetActive(false);
-        StaticManager.getEnemyBeastInLevel();
-        Engine.Step();
-        Game.Do("run 1.1");
-    }
+    static void Play(int weapon = 0) => spawner = Game.Play(weapon);
 
     static GameObject Spawn(GameObject prefab, Vector3 at, bool thinking = true)
     {
@@ -101,7 +90,7 @@ public class EnemyTests
     {
         Game.Fresh();
         Play(1);
-        Game.Do("stick LookJoystick 1 0", "run 0.12", "stick LookJoystick 0 0", "run 0.4");
+        Game.Do("stick LookJoystick 1 0", "run 0.12", "stick LookJoystick 0 0");
         Spawn(spawner.objectGen2, new Vector3(0, 1, -4));
         // Three pistol shots of 40 for its 100 hit points; each pushes it back, yet it stays in reach.
         for (int shot = 0; shot < 3; shot++) Game.Do("press FireButton", "run 0.1", "release FireButton", "run 1.4");

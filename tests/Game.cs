@@ -23,6 +23,21 @@ static class Game
         Engine.Step();
     }
 
+    // A play scene with the given weapon drawn (the knife by default) and its draw over. The spawner
+    // is stopped before its first frame (a spawn then would be random); the level's quota is read
+    // as its Start does.
+    public static SpawEnemy Play(int weapon = 0)
+    {
+        WeaponManager.currentIndexWeapon = weapon;
+        Engine.LoadScene("scene1");
+        SpawEnemy spawner = GameObject.Find("Spawner").GetComponent<SpawEnemy>();
+        spawner.gameObject.SetActive(false);
+        StaticManager.getEnemyBeastInLevel();
+        Engine.Step();
+        Do("run 1.6");
+        return spawner;
+    }
+
     // Runs commands and returns what they printed.
     public static string Do(params string[] commands)
     {

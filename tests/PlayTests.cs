@@ -6,16 +6,7 @@ public class PlayTests
 {
     static GameObject zombie;
 
-    // A play scene whose spawner never runs, the given weapon drawn.
-    static void Play(int weapon = 0)
-    {
-        WeaponManager.currentIndexWeapon = weapon;
-        Engine.LoadScene("scene1");
-        zombie = GameObject.Find("Spawner").GetComponent<SpawEnemy>().objectGen2;
-        GameObject.Find("Spawner").SetActive(false);
-        Engine.Step();
-        Game.Do("run 1.6");
-    }
+    static void Play(int weapon = 0) => zombie = Game.Play(weapon).objectGen2;
 
     // An enemy from the spawner's prefabs standing still at a place.
     static CharacterDamage Enemy(Vector3 at, float hitPoints = 1000)
