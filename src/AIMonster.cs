@@ -309,8 +309,9 @@ public class AIMonster : Pathfinding
 				MoveMethod();
 			}
 			else{
-				// An empty path picks a new random waypoint. findNext makes the next FindPath plan
-				// toward it.
+				// An empty path (a destination reached) returns to wandering toward a new random
+				// waypoint. findNext makes the next FindPath plan toward it.
+				state = State.GORANDOM;
 				findNext = true;
 				targetRandom = nodeArrayPoints.GetChild(Random.Range(0,nodeArrayPoints.transform.childCount)).position;
 			}
@@ -318,10 +319,9 @@ public class AIMonster : Pathfinding
 		
 		Vector3 offset = transform.position - lastPos;
 		offset.y = 0;
-		// Horizontal movement under 0.004 units per frame for over 2 s sends it back to wandering
-		// from any state, ATTACK included. timeCount resets only when this fires, so separate
-		// stalls add up.
-		if(offset.magnitude < 0.004f){
+		// Outside ATTACK, horizontal movement under 0.004 units per frame for over 2 s in a row
+		// sends it back to wandering. Any movement starts the count again.
+		if(state != State.ATTACK && offset.magnitude < 0.004f){
 			timeCount += Time.deltaTime;
 			if(timeCount > 2f)
 			{
@@ -333,6 +333,8 @@ public class AIMonster : Pathfinding
 			}
 			
 		}
+		else
+			timeCount = 0f;
 		lastPos.Set(transform.position.x,transform.position.y,transform.position.z);
 	}
 	

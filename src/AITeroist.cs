@@ -258,8 +258,8 @@ public class AITeroist : Pathfinding
 		
 		Vector3 offset = transform.position - lastPos;
 		offset.y = 0;
-		// Under 0.04 units per frame for over 2 s while chasing triggers a jump. lastPos is shared
-		// with MoveMethod.
+		// Under 0.04 units per frame for over 2 s in a row while chasing triggers a jump. lastPos is
+		// shared with MoveMethod.
 		if(offset.magnitude <0.04f )
 		{
 			timeCount += Time.deltaTime;
@@ -269,6 +269,8 @@ public class AITeroist : Pathfinding
 				jump();
 			}
 		}
+		else
+			timeCount = 0;
 		lastPos.Set(transform.position.x,transform.position.y,transform.position.z);
 	}
 	
@@ -297,6 +299,7 @@ public class AITeroist : Pathfinding
 				MoveMethod();
 			}
 			else{
+				state = State.GORANDOM;
 				findNext = true;
 				targetRandom = nodeArrayPoints.GetChild(Random.Range(0,nodeArrayPoints.transform.childCount)).position;
 			}
@@ -352,6 +355,8 @@ public class AITeroist : Pathfinding
 				Path.RemoveRange(0,Path.Count);
 			}
 		}
+		else
+			timeCount = 0;
 		lastPos.Set(transform.position.x,transform.position.y,transform.position.z);
 	}
 	private void DrawPath()

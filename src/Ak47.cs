@@ -499,7 +499,8 @@ public class Ak47 : MonoBehaviour
 			if (!reloading)
 			{
 				reloading = true;
-				// Magazines mode discards any rounds still loaded and uses one whole magazine.
+				// Magazines mode discards any rounds still loaded, also from the shared count, and uses
+				// one whole magazine.
 				if (magazines > 0 && bulletsLeft != bulletsPerMag)
 				{
 					weaponAnim.GetComponent<Animation>()["Reload"].speed = reloadAnimSpeed;
@@ -508,6 +509,7 @@ public class Ak47 : MonoBehaviour
 					GetComponent<AudioSource>().PlayOneShot(soundReload);
 					yield return new WaitForSeconds(reloadTime);
 					magazines--;
+					StaticManager.numBullet -= bulletsLeft;
 					bulletsLeft = bulletsPerMag;
 				}
 				reloading = false;
@@ -561,6 +563,10 @@ public class Ak47 : MonoBehaviour
 		{
 			bulletsLeft = bulletsPerMag;
 			magazines--;
+		}
+		if (ammoMode == Ammo.Bullets)
+		{
+			magazines *= bulletsPerMag;
 		}
 		StartCoroutine(DrawWeapon1());
 	}

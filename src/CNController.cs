@@ -81,7 +81,7 @@ public class CNController : MonoBehaviour
 		if (grounded) {
 			float h = MovementJoystick.GetAxis ("Horizontal");
 			float v = MovementJoystick.GetAxis ("Vertical");
-			if (h != 0 && v != 0) {
+			if (h != 0 || v != 0) {
 				isMoving = true;
 			} else {
 				isMoving = false;
@@ -159,7 +159,7 @@ public class CNController : MonoBehaviour
 	// A function to handle colliding with jump pads.
 	void HitJumpPad (float velocity)
 	{
-		GetComponent<Rigidbody> ().velocity += new Vector3 (0f, 0, velocity);
+		GetComponent<Rigidbody> ().velocity += new Vector3 (0f, velocity, 0);
 	}
 
 	/// <summary>
@@ -211,6 +211,8 @@ public class CNController : MonoBehaviour
 			}
 		} else {
 			StaticManager.numEmergency--;
+			PlayerPrefs.SetInt ("numEmergency", StaticManager.numEmergency);
+			PlayerPrefs.Save ();
 			StaticManager.HP += 300;
 			if (StaticManager.HP > 800)
 				StaticManager.HP = 800;

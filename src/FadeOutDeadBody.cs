@@ -16,7 +16,9 @@ public class FadeOutDeadBody : MonoBehaviour
 	
 	IEnumerator start ()
 	{
-		// The check keeps numEnemy from going negative.
+		// Only the kill that takes numEnemy to 0 wins the level, so a body fading beside it pays
+		// no second win. The check keeps numEnemy from going negative.
+		bool lastEnemy = StaticManager.numEnemy == 1;
 		if (StaticManager.numEnemy > 0)
 			StaticManager.numEnemy--;
 		CNController.showToast ("+" + coinsAdd + " coins");
@@ -26,7 +28,7 @@ public class FadeOutDeadBody : MonoBehaviour
 		yield return new WaitForSeconds (fadeDuration);
 		Destroy (target);
 		// This runs after the fade, so the win panel appears only once the last body is gone.
-		if (StaticManager.numEnemy <= 0) {
+		if (lastEnemy) {
 			GameObject go = GameObject.FindWithTag("MenuTag");
 			go.transform.FindChild("PanelWin").gameObject.SetActive(true);
 			Text text = go.transform.FindChild("PanelWin").FindChild("RCCoins").gameObject.GetComponent<Text> ();

@@ -131,14 +131,16 @@ public class Radar : MonoBehaviour
 		// Subtracting the player's yaw places blips relative to the direction the player faces.
 		float mapAngle = Mathf.Atan2 (relativeX, relativeZ) * Mathf.Rad2Deg - 270 - centerObject.eulerAngles.y;
 		
-		// Calculate projected postions for the map.
-		float posOnMapX = distanceToTarget * Mathf.Cos (mapAngle * Mathf.Deg2Rad);
-		float posOnMapZ = distanceToTarget * Mathf.Sin (mapAngle * Mathf.Deg2Rad);
+		// Calculate projected postions for the map. The distance is scaled so that the farthest
+		// drawn target, mapSize × 2 × mapScale away, lands on the rim, mapSize / 2 from the centre.
+		float mapDistance = distanceToTarget / (4 * mapScale);
+		float posOnMapX = mapDistance * Mathf.Cos (mapAngle * Mathf.Deg2Rad);
+		float posOnMapZ = mapDistance * Mathf.Sin (mapAngle * Mathf.Deg2Rad);
 		
 		// With the defaults, mapSize is 120, so only targets within 120 × 2 × 0.3 = 72 world units
 		// are drawn.
 		if (distanceToTarget <= mapSize * 2 * mapScale) {
-			GUI.DrawTexture (new Rect (mapCenter.x + posOnMapX - blipSize.x / 2, mapCenter.y + posOnMapZ - blipSize.x / 2, blipSize.x, blipSize.y), aTexture);
+			GUI.DrawTexture (new Rect (mapCenter.x + posOnMapX - blipSize.x / 2, mapCenter.y + posOnMapZ - blipSize.y / 2, blipSize.x, blipSize.y), aTexture);
 		}
 	}
 	

@@ -27,6 +27,7 @@ public class SelectMapScript : MonoBehaviour
     private Transform spriteLoadImage;
     
     private GameObject[] arrChild;
+    private Action<string, string> purchaseSucceeded;
 
     public static event Action showInterstitial;
 
@@ -64,7 +65,7 @@ public class SelectMapScript : MonoBehaviour
             unLockButton.SetActive (false);
         }
 
-        OnePF.WP8.Store.PurchaseSucceeded += (storeSku, payload) =>
+        purchaseSucceeded = (storeSku, payload) =>
         {
             StaticManager.coins += 100000;
             textCoins.text = "Coins : " + StaticManager.coins;
@@ -73,10 +74,17 @@ public class SelectMapScript : MonoBehaviour
             toast.SetActive(true);
             StartCoroutine(waitShowToast("You have recieved 100000 coins!"));
         };
+        OnePF.WP8.Store.PurchaseSucceeded += purchaseSucceeded;
         StartAppWrapper.loadAd ();
         VideoListenerImplementation video = new VideoListenerImplementation ();
         StartAppWrapper.setVideoListener (video);
         StartAppWrapper.loadAd(StartAppWrapper.AdMode.REWARDED_VIDEO);
+    }
+
+    // The store's event is static: this screen's handler leaves it with the screen.
+    void OnDestroy()
+    {
+        OnePF.WP8.Store.PurchaseSucceeded -= purchaseSucceeded;
     }
 
     void Update()

@@ -33,6 +33,7 @@ public class ShopActionScript : MonoBehaviour
     public GameObject[] arrGun;
     
     private int currentGunIndex = 0;
+    private System.Action<string, string> purchaseSucceeded;
 
     void Start()
     {
@@ -98,7 +99,7 @@ public class ShopActionScript : MonoBehaviour
 
         arrGun [currentGunIndex].SetActive (true);
         
-        OnePF.WP8.Store.PurchaseSucceeded += (storeSku, payload) =>
+        purchaseSucceeded = (storeSku, payload) =>
         {
             StaticManager.coins += 100000;
             textCoins.text = "coins : " + StaticManager.coins;
@@ -107,12 +108,19 @@ public class ShopActionScript : MonoBehaviour
             timeShowToast = 6;
             toastBuySuccess.SetActive(true);
         };
+        OnePF.WP8.Store.PurchaseSucceeded += purchaseSucceeded;
 
         updateStatusLockedGun ();
         
         VideoListenerImplementation video = new VideoListenerImplementation ();
         StartAppWrapper.setVideoListener (video);
         StartAppWrapper.loadAd(StartAppWrapper.AdMode.REWARDED_VIDEO);
+    }
+
+    // The store's event is static: this shop's handler leaves it with the shop.
+    void OnDestroy()
+    {
+        OnePF.WP8.Store.PurchaseSucceeded -= purchaseSucceeded;
     }
 
     private int[] arrPriceGun = new int[]{15000,18000,20000,25000,40000, 1000};
@@ -300,7 +308,7 @@ public class ShopActionScript : MonoBehaviour
         }
         if (drawLoading) {
             spriteLoad.gameObject.SetActive(true);
-            spriteLoad.Rotate (new Vector3 (0, 0, Time.time));
+            spriteLoad.Rotate (new Vector3 (0, 0, rotSpeed * Time.deltaTime));
         }
     }
 

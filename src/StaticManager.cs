@@ -38,8 +38,8 @@ public class StaticManager
     public static int currentMapIndex;
 
     /// <summary>
-    /// Each call resets score to 0 and overwrites coins, HP, ammo and owned weapons with the saved
-    /// values, discarding unsaved changes.
+    /// Each call resets score to 0 and overwrites coins, HP, ammo, first aid kits and owned weapons
+    /// with the saved values, discarding unsaved changes.
     /// </summary>
     public static StaticManager getInstance()
     {
@@ -57,6 +57,7 @@ public class StaticManager
         numSniper = PlayerPrefs.GetInt("numSniper", 10);
         numMissile = PlayerPrefs.GetInt("numMissile", 4);
         numGrenade = PlayerPrefs.GetInt("numGrenade",1);
+        numEmergency = PlayerPrefs.GetInt("numEmergency", 1);
         // A weapon counts as owned only when its key is exactly 1; any other stored number reads
         // as not owned.
         hasAK47 = (PlayerPrefs.GetInt("Ak47", 0) == 1) ? true : false;

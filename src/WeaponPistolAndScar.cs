@@ -279,7 +279,7 @@ public class WeaponPistolAndScar : MonoBehaviour
 	
     /// <summary>
     /// In Magazines mode a reload uses one whole magazine and refills fully; rounds still in the
-    /// weapon are not returned.
+    /// weapon are not returned and leave the shared count.
     /// </summary>
     IEnumerator Reload(){
         if( !reloading ){
@@ -296,6 +296,7 @@ public class WeaponPistolAndScar : MonoBehaviour
             
                     yield return new WaitForSeconds(reloadTime);
                     magazines--;
+                    StaticManager.numBullet -= bulletsLeft;
                     bulletsLeft = bulletsPerMag;
                 }
 
@@ -349,6 +350,7 @@ public class WeaponPistolAndScar : MonoBehaviour
     void reCalcBulletMagazine(){
         // Splits the shared total into full magazines plus a partial one. 120 with 50 per magazine
         // gives 2 and 20. 100 gives 2 and 0, which becomes 1 and 50. bulletsPerMag must not be 0.
+        // In Bullets mode the full magazines count as spare rounds.
         magazines = StaticManager.numBullet / bulletsPerMag;
         bulletsLeft = StaticManager.numBullet - (magazines * bulletsPerMag);
         if (bulletsLeft<=0 && magazines>0)
@@ -356,6 +358,8 @@ public class WeaponPistolAndScar : MonoBehaviour
             bulletsLeft = bulletsPerMag;
             magazines -= 1;
         }
+        if (ammoMode == Ammo.Bullets)
+            magazines *= bulletsPerMag;
     }
 
     /// <summary>
@@ -370,6 +374,8 @@ public class WeaponPistolAndScar : MonoBehaviour
             bulletsLeft = bulletsPerMag;
             magazines -= 1;
         }
+        if (ammoMode == Ammo.Bullets)
+            magazines *= bulletsPerMag;
         StartCoroutine( DrawWeapon1() );
     }
 

@@ -57,6 +57,25 @@ public class EnemyTests
     }
 
     [Fact]
+    public void AnEnemyThatReachedItsSpotHeadsAgainForThePlayerSeenOnALedge()
+    {
+        Game.Fresh();
+        Play();
+        GameObject ledge = new GameObject("Ledge");
+        ledge.AddComponent<BoxCollider>().size = new Vector3(2, 2, 2);
+        ledge.transform.position = new Vector3(0, 1, 0);
+        Transform player = GameObject.FindWithTag("Player").transform;
+        player.position = new Vector3(0, 3, 0);
+        var zombie = Spawn(spawner.objectGen2, new Vector3(0, 1, -10)).GetComponent<AIZombieInteligent>();
+        Game.Do("run 0.04");
+        Assert.True(Vector3.Distance(player.position, zombie.Path.Last()) < 0.1f);
+        // As when it has reached the end of its path: it wanders again, sees the player and replans.
+        zombie.Path.Clear();
+        Game.Do("run 0.04");
+        Assert.True(Vector3.Distance(player.position, zombie.Path.Last()) < 0.1f);
+    }
+
+    [Fact]
     public void GunmenFireThroughTheirGun()
     {
         Game.Fresh();
@@ -112,13 +131,18 @@ public class EnemyTests
         StaticManager.currentMapIndex = 1;
         StaticManager.level = 2;
         Play();
-        StaticManager.numEnemy = 1;
+        StaticManager.numEnemy = 2;
         StaticManager.numBullet = 123;
-        Spawn(spawner.objectGen2, new Vector3(0.3f, 1, 2.5f), false).GetComponent<CharacterDamage>().hitPoints = 1;
-        Game.Do("press FireButton", "run 0.6", "release FireButton", "run 3.1");
+        // The last two die 1.2 s apart, while the first body still fades: the level is won once.
+        for (int i = 0; i < 2; i++)
+        {
+            Spawn(spawner.objectGen2, new Vector3(0.3f, 1, 2.5f), false).GetComponent<CharacterDamage>().hitPoints = 1;
+            Game.Do("press FireButton", "run 0.6", "release FireButton", "run 0.6");
+        }
+        Game.Do("run 2.5");
         Assert.True(Game.Shown("MenuTag/PanelWin"));
         Assert.Equal("Pass level!\nYou've recvieved 1200 coins", Game.Text("MenuTag/PanelWin/RCCoins"));
-        Assert.Equal(10000 + 100 + 1200, PlayerPrefs.GetInt("coins"));
+        Assert.Equal(10000 + 200 + 1200, PlayerPrefs.GetInt("coins"));
         Assert.Equal(123, PlayerPrefs.GetInt("numBullet"));
         Assert.Equal(3, PlayerPrefs.GetInt("levelPass1"));
         Assert.Equal(3, StaticManager.level);

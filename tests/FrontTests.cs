@@ -103,6 +103,11 @@ public class FrontTests
         Assert.Equal(10800, StaticManager.coins);
         Assert.Equal(10800, PlayerPrefs.GetInt("coins"));
         Assert.True(Game.Logged("ToastExample.showMessage(Chuc mung! Ban vua nhan thuong 800 coins)"));
+        // A purchase pays once, however often the shop was opened.
+        Game.Do("load shop", "run 0.02", "load shop", "run 0.02");
+        OnePF.WP8.Store.succeed("coins", "");
+        Assert.Equal(110800, PlayerPrefs.GetInt("coins"));
+        Assert.True(Game.Shown("Canvas/ImageToast1"));
     }
 
     static Button[] LevelButtons() =>

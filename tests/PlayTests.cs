@@ -45,6 +45,7 @@ public class PlayTests
         Transform player = GameObject.FindWithTag("Player").transform;
         Game.Do("stick MoveJoystick 0 1", "run 1", "stick MoveJoystick 0 0");
         Assert.InRange(player.position.z, 7.5f, 8.5f);
+        Assert.NotNull(player.GetComponent<AudioSource>().clip);
         Game.Do("stick LookJoystick 1 0", "run 0.06", "stick LookJoystick 0 0");
         Assert.Equal(90f, GameObject.FindWithTag("MainCamera").transform.eulerAngles.y, 1);
         Game.Do("stick MoveJoystick 0 1", "run 1", "stick MoveJoystick 0 0");
@@ -99,7 +100,8 @@ public class PlayTests
         Assert.Equal("12 | 15", Game.Text("CanvasB/Bullet/Text"));
     }
 
-    // The shotgun, in Bullets mode with 8 a load: the HUD after one shot, then after a reload.
+    // The shotgun, in Bullets mode with 8 a load and the rest as spare rounds: the HUD after one
+    // shot, then after a reload.
     static string[] ShotgunShotAndReload(int bullets)
     {
         Game.Fresh();
@@ -115,8 +117,8 @@ public class PlayTests
     [Fact]
     public void BulletsModeReloadTakesOnlyTheMissingRounds()
     {
-        Assert.Equal(new[] { "2 | 25", "8 | 19" }, ShotgunShotAndReload(203));
-        Assert.Equal(new[] { "4 | 1", "5 | 0" }, ShotgunShotAndReload(13));
+        Assert.Equal(new[] { "2 | 200", "8 | 194" }, ShotgunShotAndReload(203));
+        Assert.Equal(new[] { "4 | 8", "8 | 4" }, ShotgunShotAndReload(13));
     }
 
     [Fact]
@@ -210,10 +212,12 @@ public class PlayTests
     {
         Game.Fresh();
         Play();
-        Enemy(new Vector3(0, 1, 10));
+        Enemy(new Vector3(0, 1, 65));
         Enemy(new Vector3(0, 1, 100));
         Game.Do("run 0.04");
-        Assert.Single(GUI.drawn, d => d.StartsWith("texture blipChasing"));
+        // "texture blipChasing (x, y, 4, 4)": its centre lies within the radar's 60 of (61, 61).
+        float[] blip = Assert.Single(GUI.drawn, d => d.StartsWith("texture blipChasing")).Split('(', ',', ')')[1..3].Select(float.Parse).ToArray();
+        Assert.InRange(Vector3.Distance(new Vector3(blip[0] + 2, blip[1] + 2, 0), new Vector3(61, 61, 0)), 50, 58);
     }
 
     [Fact]

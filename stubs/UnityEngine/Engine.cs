@@ -117,6 +117,8 @@ namespace UnityEngine
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToList()) Kill(child.gameObject);
+                // OnDestroy goes to each behaviour that woke.
+                foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().Where(b => b.awoken).ToList()) Call(b, "OnDestroy");
                 foreach (Component c in go.components) c.destroyed = true;
                 go.transform.parent = null;
                 objects.Remove(go);
