@@ -436,7 +436,7 @@ public class Ak47 : MonoBehaviour
 			}
 			if (hit.transform.tag == "Untagged")
 			{
-				GameObject impact = (GameObject)Object.Instantiate(untagged, contact, rotation);
+				GameObject impact = Object.Instantiate(untagged, contact, rotation);
 				hit.collider.SendMessageUpwards("ApplyDamage", damage, SendMessageOptions.DontRequireReceiver);
 				impact.transform.parent = hit.transform;
 			}
@@ -446,7 +446,7 @@ public class Ak47 : MonoBehaviour
 				// After the short wait, the ray is cast again and hit is overwritten, so the push
 				// applies to whatever the ray finds now.
 				yield return new WaitForSeconds(0.01f);
-				GameObject bloodHole = (GameObject)Object.Instantiate(Blood, contact, rotation);
+				Object.Instantiate(Blood, contact, rotation);
 				if (Physics.Raycast(position, direction, out hit, range, layerMask.value) && hit.rigidbody)
 				{
 					hit.rigidbody.AddForceAtPosition(force * direction, hit.point);

@@ -29,7 +29,7 @@ public class CharacterDamage : MonoBehaviour
         
 		// Switch out the regular mesh with the dead version
 		if (deadReplacement) {
-			var dead = Instantiate (deadReplacement, transform.position, transform.rotation) as Transform;
+			var dead = Instantiate (deadReplacement, transform.position, transform.rotation);
 			CopyTransformsRecurse (mesh, dead);
 		}
 	}

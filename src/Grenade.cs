@@ -84,7 +84,7 @@ public class Grenade : MonoBehaviour
 	private IEnumerator MeleeAttackHit()
 	{
 		Vector3 direction = base.transform.TransformDirection(0f, 0f, 1f);
-		GameObject instantGrenade = (GameObject)Object.Instantiate(grenade, posThrow.position, posThrow.rotation);
+		GameObject instantGrenade = Object.Instantiate(grenade, posThrow.position, posThrow.rotation);
 		// The grenade is thrown forward with 220 force plus a fixed 50 upward. The force field is
 		// not used here.
 		instantGrenade.GetComponent<Rigidbody>().AddForce(direction * 220f + new Vector3(0f, 50f, 0f));

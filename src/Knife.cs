@@ -75,7 +75,7 @@ public class Knife : MonoBehaviour
 				}
 				if (hit.transform.tag == "Terrain")
 				{
-					GameObject hitEffect = Object.Instantiate(meleeHitUntagged, contact, q) as GameObject;
+					GameObject hitEffect = Object.Instantiate(meleeHitUntagged, contact, q);
 					hitEffect.transform.position = hit.point;
 					// A small push along the surface normal keeps the effect just off the surface.
 					hitEffect.transform.localPosition += 0.02f * hit.normal;

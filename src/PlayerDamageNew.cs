@@ -79,8 +79,7 @@ public class PlayerDamageNew : MonoBehaviour
 		// disable everything but the dead body!
 		MonoBehaviour[] mb = gameObject.GetComponentsInChildren<MonoBehaviour> ();
 		
-		foreach (Component cb in mb) {
-			var c = cb as MonoBehaviour;
+		foreach (MonoBehaviour c in mb) {
 			if (c)
 				c.enabled = false;
 		}

@@ -18,7 +18,7 @@ public class SelectLevelScript : MonoBehaviour {
         // 100 down to -176 in steps of 92.
         for( int i = 0 ; i < 4 ; i ++ ){
             for( int j = 0 ; j < 5; j++ ){
-                GameObject bt = (GameObject)Instantiate(button);
+                GameObject bt = Instantiate(button);
                 bt.transform.SetParent(panel);
                 bt.GetComponent<RectTransform>().localScale = new Vector3(1f,1f,1f);
                 bt.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-300+ j*150 , 100 - i*92 ,0 );  

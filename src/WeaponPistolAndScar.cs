@@ -219,7 +219,7 @@ public class WeaponPistolAndScar : MonoBehaviour
                     hit.rigidbody.AddForceAtPosition(force * direction, hit.point );
                 }
                 if (hit.transform.tag == "Terrain"){
-                    GameObject Hit = (GameObject)Instantiate(untagged, contact, rotation);
+                    GameObject Hit = Instantiate(untagged, contact, rotation);
                     hit.collider.SendMessageUpwards("ApplyDamage", damage, SendMessageOptions.DontRequireReceiver);
                     Hit.transform.parent = hit.transform;
                 }
@@ -228,7 +228,7 @@ public class WeaponPistolAndScar : MonoBehaviour
                     // After a short wait the ray is cast again, so the force lands on whatever
                     // rigidbody is there once the damage has been handled.
                     yield return new WaitForSeconds(0.01f);
-                    GameObject bloodHole = (GameObject)Instantiate(Blood, contact, rotation);
+                    Instantiate(Blood, contact, rotation);
                     if (Physics.Raycast(position, direction, out hit, range, layerMask.value) && hit.rigidbody){
                         hit.rigidbody.AddForceAtPosition(force * direction, hit.point );
                     }
