@@ -51,7 +51,7 @@ public class Knife : MonoBehaviour
 	{
 		// Random.Range with int arguments excludes the upper bound, so this picks one of the three
 		// stab animations.
-		weaponAnim.GetComponent<Animation>().CrossFade(axeHit[Random.Range(0, 3)]);
+		weaponAnim.GetComponent<Animation>().CrossFade(axeHit[Random.Range(0, axeHit.Length)]);
 		yield return new WaitForSeconds(0.5f);
 		GetComponent<AudioSource>().clip = soundAxeSlash;
 		GetComponent<AudioSource>().Play();

@@ -41,7 +41,7 @@ public class SelectMapScript : MonoBehaviour
         scroll = GameObject.Find("Canvas").transform.FindChild ("MapScroll");
         
         arrChild = new GameObject[5];
-        for (int i = 0; i < 5; ++i)
+        for (int i = 0; i < arrChild.Length; ++i)
         {
             arrChild [i] = scroll.FindChild (("map" + (i + 1))).gameObject;
         }
@@ -122,7 +122,7 @@ public class SelectMapScript : MonoBehaviour
 
     public void updateShowCurrentMap()
     {
-        for (int i = 0; i < 5; ++i) {
+        for (int i = 0; i < arrChild.Length; ++i) {
             arrChild[i].SetActive(false);
         }
         arrChild[StaticManager.currentMapIndex].SetActive(true);
