@@ -152,14 +152,14 @@ public class structNumberEnemy
     /// <summary>
     /// Argument order is beast, normal, fast, axe, robot, M1, M2, matching the table rows above.
     /// </summary>
-    public structNumberEnemy(int v1,int v2,int v3,int v4,int v5,int v6,int v7)
+    public structNumberEnemy(int beast,int normalZombie,int fastZombie,int axeZombie,int enemyRobot,int enemyM1,int enemyM2)
     {
-        numBeast = v1;
-        numNormalZombie = v2;
-        numFastZombie = v3;
-        numAxeZombie = v4;
-        numEnemyRobot = v5;
-        numEnemyM1 = v6;
-        numEnemyM2 = v7;
+        numBeast = beast;
+        numNormalZombie = normalZombie;
+        numFastZombie = fastZombie;
+        numAxeZombie = axeZombie;
+        numEnemyRobot = enemyRobot;
+        numEnemyM1 = enemyM1;
+        numEnemyM2 = enemyM2;
     }
 }
