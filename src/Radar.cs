@@ -119,14 +119,14 @@ public class Radar : MonoBehaviour
 	private void DrawBlip (GameObject go, Texture aTexture)
 	{
 		// Find the direction to the target from the center, which will determine the position of the blip.
-		Vector3 dirToTarget = centerObject.position;
+		Vector3 centerPos = centerObject.position;
 		Vector3 targetPos = go.transform.position;
-		float distanceToTarget = Vector3.Distance (dirToTarget, targetPos);
+		float distanceToTarget = Vector3.Distance (centerPos, targetPos);
 		
 		// Calculate the x and z positions from the map
-		float relativeX = dirToTarget.x - targetPos.x;
+		float relativeX = centerPos.x - targetPos.x;
 		// This is the offset from the target to the player, that is, player minus target.
-		float relativeZ = dirToTarget.z - targetPos.z;
+		float relativeZ = centerPos.z - targetPos.z;
 		
 		// Subtracting the player's yaw places blips relative to the direction the player faces.
 		float mapAngle = Mathf.Atan2 (relativeX, relativeZ) * Mathf.Rad2Deg - 270 - centerObject.eulerAngles.y;
