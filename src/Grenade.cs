@@ -73,7 +73,7 @@ public class Grenade : MonoBehaviour
 		GetComponent<AudioSource>().clip = soundAxeSlash;
 		GetComponent<AudioSource>().Play();
 		yield return new WaitForSeconds(0.1f);
-		StartCoroutine("MeleeAttackHit");
+		StartCoroutine("LaunchGrenade");
 		yield return new WaitForSeconds(0.5f);
 		weaponAnim.GetComponent<Animation>().CrossFade(idleAnim);
 		inAttack = false;
@@ -81,7 +81,7 @@ public class Grenade : MonoBehaviour
 		StaticManager.numGrenade--;
 	}
 
-	private IEnumerator MeleeAttackHit()
+	private IEnumerator LaunchGrenade()
 	{
 		Vector3 direction = base.transform.TransformDirection(0f, 0f, 1f);
 		GameObject instantGrenade = Object.Instantiate(grenade, posThrow.position, posThrow.rotation);

@@ -219,9 +219,9 @@ public class WeaponPistolAndScar : MonoBehaviour
                     hit.rigidbody.AddForceAtPosition(force * direction, hit.point );
                 }
                 if (hit.transform.tag == "Terrain"){
-                    GameObject Hit = Instantiate(untagged, contact, rotation);
+                    GameObject impact = Instantiate(untagged, contact, rotation);
                     hit.collider.SendMessageUpwards("ApplyDamage", damage, SendMessageOptions.DontRequireReceiver);
-                    Hit.transform.parent = hit.transform;
+                    impact.transform.parent = hit.transform;
                 }
                 if (hit.transform.tag == "Enemy"){
                     hit.collider.SendMessageUpwards("ApplyDamage", damage, SendMessageOptions.DontRequireReceiver);
