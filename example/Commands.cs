@@ -101,7 +101,7 @@ public static class Commands
             + ", level " + StaticManager.level + ", levelPass " + StaticManager.levelPass + ", enemies " + StaticManager.numEnemy
             + ", bullets " + StaticManager.numBullet + ", shotgun " + StaticManager.numShotGun + ", sniper " + StaticManager.numSniper
             + ", rockets " + StaticManager.numMissile + ", grenades " + StaticManager.numGrenade + ", first aid " + StaticManager.numEmergency
-            + ", owned " + (StaticManager.hasAK47 ? "AK47 " : "") + (StaticManager.hasM4a1 ? "M4A1 " : "") + (StaticManager.hasShortGun ? "ShotGun " : "")
+            + ", owned " + (StaticManager.hasAK47 ? "AK47 " : "") + (StaticManager.hasM4a1 ? "M4A1 " : "") + (StaticManager.hasShotGun ? "ShotGun " : "")
             + (StaticManager.hasAwpSniper ? "Sniper " : "") + (StaticManager.hasRPG ? "RPG" : ""));
         foreach (string line in Engine.log.Skip(logShown)) output.WriteLine("  log " + line);
         logShown = Engine.log.Count;

@@ -180,7 +180,7 @@ public class ShopActionScript : MonoBehaviour
             return;
         }
         
-        StaticManager.hasShortGun = true;
+        StaticManager.hasShotGun = true;
         
         StaticManager.coins -= arrPriceGun [currentGunIndex];
         textCoins.text = "Coins : " + StaticManager.coins;
@@ -338,7 +338,7 @@ public class ShopActionScript : MonoBehaviour
                 }
                 break;
             case 2:
-                if (StaticManager.hasShortGun) {
+                if (StaticManager.hasShotGun) {
                     buttonEquip.SetActive (false);
                     buyBulletShotGun.SetActive(true);
                     buyBulletSniper.SetActive (false);

@@ -31,7 +31,7 @@ public class StaticManager
     public static bool hasAK47;
     public static bool hasM4a1;
     public static bool hasAwpSniper;
-    public static bool hasShortGun;
+    public static bool hasShotGun;
     public static bool hasRPG;
 
     //current map index
@@ -63,9 +63,7 @@ public class StaticManager
         hasAK47 = (PlayerPrefs.GetInt("Ak47", 0) == 1) ? true : false;
         hasM4a1 = (PlayerPrefs.GetInt("M4a1", 0) == 1) ? true : false;
         hasAwpSniper = (PlayerPrefs.GetInt("AwpSniper", 0) == 1) ? true : false;
-        // The saved key is "ShotGun" while the field is hasShortGun; renaming either side loses
-        // the stored ownership.
-        hasShortGun = (PlayerPrefs.GetInt("ShotGun", 0) == 1) ? true : false;
+        hasShotGun = (PlayerPrefs.GetInt("ShotGun", 0) == 1) ? true : false;
         hasRPG = (PlayerPrefs.GetInt("RPG", 0) == 1) ? true : false;
         return ins;
     }

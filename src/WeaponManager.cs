@@ -31,7 +31,7 @@ public class WeaponManager : MonoBehaviour
         	switch( currentIndexWeapon ){
         		case 2: {if( StaticManager.hasAK47 ) check = true; else currentIndexWeapon += 1; } break; 
         		case 3:{ if( StaticManager.hasM4a1 ) check = true; else currentIndexWeapon += 1; } break;
-        		case 4: {if( StaticManager.hasShortGun ) check = true; else currentIndexWeapon += 1; } break;
+        		case 4: {if( StaticManager.hasShotGun ) check = true; else currentIndexWeapon += 1; } break;
         		case 5: {if( StaticManager.hasAwpSniper ) check = true; else currentIndexWeapon += 1; } break;
         		case 6: {if( StaticManager.hasRPG ) check = true; else currentIndexWeapon += 1; } break;
         		case 7: {if( StaticManager.numGrenade > 0 ) check = true; else currentIndexWeapon += 1; } break;

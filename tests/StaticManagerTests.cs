@@ -26,7 +26,7 @@ public class StaticManagerTests
         PlayerPrefs.SetInt("ShotGun", 2);
         StaticManager.getInstance();
         Assert.True(StaticManager.hasAK47);
-        Assert.False(StaticManager.hasShortGun);
+        Assert.False(StaticManager.hasShotGun);
         Assert.False(StaticManager.hasRPG);
     }
 
